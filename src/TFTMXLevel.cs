@@ -565,3 +565,30 @@ public class TFTMXTilesetInfo
     public float tileSizeHeight;	//Size Of The Tile	(Given by Bitmap)
     public string sourceImage;
 }
+
+/// <summary>
+/// One tile layer: its gids row by row, 0 for an empty cell.
+/// </summary>
+public class TFTMXLayerInfo
+{
+    public string name;
+    public int layerSizeWidth;
+    public int layerSizeHeight;
+    public bool visible;
+    public float opacity;
+    public List<int> tiles = new List<int>();
+
+    public int GetGIDAt(int x, int y)
+    {
+        return tiles[x + (layerSizeWidth * y)];
+    }
+}
+
+/// <summary>
+/// One object group: each object is its list of gid, x, y and custom properties.
+/// </summary>
+public class TFTMXObjectGroup
+{
+    public string groupName;
+    public List<List<KeyValuePair<string, string>>> objects = new List<List<KeyValuePair<string, string>>>();
+}

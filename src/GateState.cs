@@ -1,0 +1,5 @@
+public enum GateState
+{
+	GateStateUp,
+	GateStateDown
+}

@@ -1,0 +1,5 @@
+public enum GateType
+{
+	GateTypeHorizontal,
+	GateTypeVertical
+}

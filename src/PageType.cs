@@ -1,0 +1,11 @@
+public enum PageType
+{
+	MainPage,
+	LocationPage,
+	LevelPage,
+	GamePage,
+	InfoPage,
+	StorePage,
+	CharacterPage,
+	CoinStorePage
+}

@@ -1,0 +1,6 @@
+public enum PowerupType
+{
+	PowerupTypeAngry,
+	PowerupTypeInvisble,
+	PowerupTypeTiny
+}

@@ -1,0 +1,5 @@
+public enum SwitchState
+{
+	SwitchStateOn,
+	SwitchStateOff
+}
