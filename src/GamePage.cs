@@ -1012,8 +1012,8 @@ public class GamePage : Page, FSingleTouchableInterface {
                             _gates.Add(gate);
                         } else if (name == "Common_22_SwitchRoundBlueOff") {
                         } else if (name == "Common_23_SwitchRoundBlueOn") {
-                            // Every switch is created in the on state. Only a switch in the off
-                            // state opens gates in CheckSwitchCollision.
+                            // Every switch is created in the on state. Stepping onto it in
+                            // CheckSwitchCollision turns it off and opens the gates.
                             Switch switcher = new Switch(SwitchColor.SwitchColorBlue, SwitchState.SwitchStateOn, tileX, tileY);
                             switcher.SetPosition(position);
                             switcher.sortZ = 3f;
@@ -1850,8 +1850,9 @@ public class GamePage : Page, FSingleTouchableInterface {
     }
 
     /// <summary>
-    /// Stepping onto a switch in the off state lowers every gate of the same colour. The colours
-    /// are compared by their int values, so the SwitchColor and GateColor orders must match.
+    /// Stepping onto a switch in the on state turns it off and lowers every gate of the same colour.
+    /// The colours are compared by their int values, so the SwitchColor and GateColor orders must
+    /// match.
     /// </summary>
     private void CheckSwitchCollision() {
         if (_gameRunning == false) {
@@ -1861,7 +1862,7 @@ public class GamePage : Page, FSingleTouchableInterface {
         if (!_character.isWalkingThroughDoor) {
 	        foreach(Switch switcher in _switches) {
 	            if (_character.tileX == switcher.tileX && _character.tileY == switcher.tileY) {
-	                if(switcher.state == SwitchState.SwitchStateOff) {
+	                if(switcher.state == SwitchState.SwitchStateOn) {
 	                    if(_isSoundOn) {
 	                        FSoundManager.PlaySound("GateOpen");
 	                    }

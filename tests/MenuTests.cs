@@ -99,8 +99,8 @@ public class MenuTests
 		run.Tap("Location1");
 		Assert.Equal(1, run.Count("button LevelButton0"));
 		Assert.Equal(29, run.Count("button LevelButtonLocked"));
-		Assert.Equal(new Vector2(53.6f, 377f), run.Where("button LevelButton0"));
-		Assert.Equal(new Vector2(266.4f, 103f), run.Where("button LevelButtonLocked", 28));
+		Assert.Equal(new Vector2(53.6f, 377f), run.Where("button LevelButton0 "));
+		Assert.Equal(new Vector2(266.4f, 103f), run.Where("button LevelButtonLocked ", 28));
 		run.Tap("LevelButtonLocked", 3);
 		Assert.Equal(29, run.Count("button LevelButtonLocked"));
 		run.Tap("BackButton");
@@ -117,7 +117,7 @@ public class MenuTests
 		run.Tap("Location1");
 		Assert.True(run.Shows("button LevelButton3"));
 		Assert.True(run.Shows("button LevelButton1"));
-		Assert.Equal(new Vector2(160f, 377f), run.Where("button LevelButton0"));
+		Assert.Equal(new Vector2(160f, 377f), run.Where("button LevelButton0 "));
 		Assert.Equal(27, run.Count("button LevelButtonLocked"));
 	}
 
@@ -132,8 +132,8 @@ public class MenuTests
 		Assert.False(run.Shows("button StoreButton "));
 		run.Tap("BackButton");
 		Assert.True(run.Shows("button Location1"));
-		Assert.Equal(new Vector2(24f, 456f), run.Where("button StoreButton"));
-		Assert.Equal(new Vector2(61.4f, 469.2f), run.Where("sprite StatCoin"));
+		Assert.Equal(new Vector2(24f, 456f), run.Where("button StoreButton "));
+		Assert.Equal(new Vector2(61.4f, 469.2f), run.Where("sprite StatCoin "));
 	}
 
 	[Fact]
