@@ -187,4 +187,108 @@ public class LevelTests
 		Assert.Equal(new Vector2(256f, 409.5f), Player(run));
 		Assert.Equal(1, run.Count("sprite Common_06_Cheese "));
 	}
+
+	[Fact]
+	public void PowerupBarUsesASavedPowerupAndAsksForMoreWhenNoneAreLeft()
+	{
+		GameRun run = new GameRun();
+		run.OpenLevel(3);
+		run.Tap("PowerupButton");
+		Assert.True(run.Shows("sprite PowerupBar 100 460"));
+		run.Tap("PowerupButton");
+		Assert.True(run.Shows("sprite PowerupBar -100 460"));
+		run.Tap("PowerupButton");
+		run.Tap("PowerupAngry");
+		Assert.Equal(0, PlayerPrefs.GetInt("AngryPowerups"));
+		Assert.True(run.Shows("label \"0\" -106 452"));
+		run.driver.Wait(3f);
+		Assert.Contains("Sound: EnemyDying", run.Output);
+		Assert.DoesNotContain("Sound: PlayerCaught", run.Output);
+		run.driver.Wait(6f);
+		Assert.False(run.Shows("animation Enemy1"));
+		run.Tap("PowerupButton");
+		run.Tap("PowerupAngry");
+		Assert.True(run.Shows("label \"All out!\""));
+		Assert.True(run.Shows("label \"Paused\""));
+		run.Tap("BlankRectangleButton", 1);
+		Assert.True(run.Shows("button StoreButton1 "));
+	}
+
+	[Fact]
+	public void PickedUpPowerupsLetThePlayerKillCats()
+	{
+		GameRun run = new GameRun();
+		run.OpenLevel(4);
+		run.Swipe(100f, 0f);
+		run.driver.Wait(2.5f);
+		Assert.False(run.Shows("sprite Common_07_AngryPowerup"));
+		Assert.Contains("Sound: EnemyDying", run.Output);
+		Assert.Equal(1, PlayerPrefs.GetInt("AngryPowerups"));
+		run.output.GetStringBuilder().Clear();
+		run.OpenLevel(10);
+		run.Swipe(0f, -100f);
+		run.driver.Wait(3f);
+		Assert.False(run.Shows("sprite Common_09_ShrinkPowerup"));
+		Assert.Contains("Sound: EnemyDying", run.Output);
+		Assert.DoesNotContain("Sound: PlayerCaught", run.Output);
+	}
+
+	[Fact]
+	public void PauseStopsTheGameAndPlayResumesIt()
+	{
+		GameRun run = new GameRun();
+		run.OpenLevel(2);
+		run.Swipe(0f, 100f);
+		run.driver.Wait(0.5f);
+		run.Tap("PauseButton");
+		Assert.True(run.Shows("label \"Paused\""));
+		foreach (string button in new[] { "SoundOnButton", "NoAdsButton", "StoreButton", "LevelsButton", "RestartButton", "SmallPlayButton" })
+			Assert.True(run.Shows("button " + button + " "), button);
+		Assert.Contains("Ad: interstitial at Game dialog", run.Output);
+		Vector2 stopped = Player(run);
+		run.driver.Wait(1f);
+		Assert.Equal(stopped, Player(run));
+		run.Tap("SoundOnButton");
+		Assert.Equal(0, PlayerPrefs.GetInt("SoundEnabled"));
+		Assert.True(run.Shows("button SoundOffButton "));
+		run.Tap("SmallPlayButton");
+		Assert.False(run.Shows("label \"Paused\""));
+		Assert.True(Player(run).y > stopped.y);
+	}
+
+	[Fact]
+	public void GoingToTheBackgroundPausesWithoutAnAd()
+	{
+		GameRun run = new GameRun();
+		run.OpenLevel(2);
+		run.driver.Pause();
+		run.driver.Wait(0.1f);
+		Assert.True(run.Shows("label \"Paused\""));
+		Assert.DoesNotContain("Ad: interstitial at Game dialog", run.Output);
+	}
+
+	[Fact]
+	public void TheFreeCoinVideoAddsTwentyCoinsCountedOneByOne()
+	{
+		GameRun run = new GameRun();
+		PlayerPrefs.SetInt("Coins", 5);
+		run.OpenLevel(3);
+		run.driver.Wait(14f);
+		Assert.True(run.Shows("label \"Level Failed!\""));
+		run.Tap("FreeCoinButton");
+		Assert.True(run.Shows("label \"Watch a small video?\""));
+		run.Tap("BlankRectangleButton", 0);
+		Assert.False(run.Shows("label \"Watch a small video?\""));
+		run.Tap("FreeCoinButton");
+		Vector2 yes = run.Where("button BlankRectangleButton ", 1);
+		run.driver.Tap(yes.x, yes.y);
+		Assert.Contains("Ad: video advert shown", run.Output);
+		Assert.Equal(25, PlayerPrefs.GetInt("Coins"));
+		run.driver.Wait(0.3f);
+		int shown = int.Parse(run.Look().Find(l => l.StartsWith("label ") && l.EndsWith(" 59.8 460")).Split('"')[1]);
+		Assert.InRange(shown, 1, 19);
+		run.driver.Wait(1.5f);
+		Assert.True(run.Shows("label \"20\" 59.8 460"));
+		Assert.False(run.Shows("button FreeCoinButton "));
+	}
 }
