@@ -11,6 +11,7 @@ public class MainPage : Page
 	private FButton _twitterButton;
 	private FButton _facebookButton;
 	private FButton _infoButton;
+	private FButton _characterButton;
 
 	public MainPage()
 	{
@@ -86,6 +87,12 @@ public class MainPage : Page
 		}
 
 
+		_characterButton = new FButton("CharacterButton");
+		AddChild(_characterButton);
+		_characterButton.x = _soundOnButton.x + _characterButton.sprite.width + (Futile.screen.halfWidth * 0.02f);
+		_characterButton.y = _infoButton.y;
+		_characterButton.SignalRelease += HandleCharacterButtonSignalRelease;
+
 		_twitterButton = new FButton("TwitterButton");
 		AddChild(_twitterButton);
 		_twitterButton.x = Futile.screen.width - _twitterButton.sprite.width / 2.0f - (Futile.screen.halfWidth * 0.02f);
@@ -154,6 +161,11 @@ public class MainPage : Page
 		Main.instance.GoToPage(PageType.InfoPage);
 	}
 
+	void HandleCharacterButtonSignalRelease (FButton button)
+	{
+		Main.instance.GoToPage(PageType.CharacterPage);
+	}
+
 	void HandleFacebookButtonSignalRelease (FButton button)
 	{
 		Application.OpenURL("http://www.facebook.com/weltania");
@@ -195,5 +207,6 @@ public class MainPage : Page
 		EnableButton(_twitterButton, enabled);
 		EnableButton(_facebookButton, enabled);
 		EnableButton(_infoButton, enabled);
+		EnableButton(_characterButton, enabled);
 	}
 }
