@@ -116,7 +116,8 @@ public class LevelTests
 		Assert.Equal(3, PlayerPrefs.GetInt("TotalStars"));
 		Assert.Equal(3, PlayerPrefs.GetInt("Coins"));
 		run.Tap("RestartButton");
-		Assert.True(run.Shows("label \"1-30\"") || run.Count("sprite Common_06_Cheese ") == 3);
+		Assert.Equal(3, run.Count("sprite Common_06_Cheese "));
+		Assert.Equal(new Vector2(64f, 80f), Player(run));
 		run.Swipe(100f, 0f);
 		run.driver.Wait(4f);
 		run.Tap("NextButton");

@@ -150,11 +150,6 @@ public class FContainer : FNode
 		return _childNodes[index];
 	}
 
-	public int GetChildCount()
-	{
-		return _childNodes.Count;
-	}
-
 	/// <summary>The children in draw order: as added, or by sortZ (stable) when shouldSortByZ.</summary>
 	public List<FNode> DrawOrder()
 	{

@@ -179,6 +179,7 @@ public class FAnimatedSprite : FSprite
 		base.Tick();
 		if (_current == null || _paused || _current.frameDuration <= 0)
 			return;
+		int shown = _frameIndex;
 		_elapsedMs += Time.deltaTime * 1000f;
 		while (_elapsedMs >= _current.frameDuration)
 		{
@@ -188,6 +189,7 @@ public class FAnimatedSprite : FSprite
 			else if (_current.looping)
 				_frameIndex = 0;
 		}
-		ShowFrame();
+		if (_frameIndex != shown)
+			ShowFrame();
 	}
 }

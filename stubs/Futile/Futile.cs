@@ -12,7 +12,6 @@ public class FutileParams
 	{
 		public float maxLength;
 		public float displayScale;
-		public float resourceScale;
 		public string resourceSuffix;
 	}
 
@@ -30,7 +29,6 @@ public class FutileParams
 		ResolutionLevel level = new ResolutionLevel();
 		level.maxLength = maxLength;
 		level.displayScale = displayScale;
-		level.resourceScale = resourceScale;
 		level.resourceSuffix = resourceSuffix;
 		resLevels.Add(level);
 	}
@@ -139,7 +137,6 @@ public class Futile : MonoBehaviour
 				}
 				break;
 			case TouchPhase.Moved:
-			case TouchPhase.Stationary:
 				if (owner != null)
 					owner.HandleSingleTouchMoved(touch);
 				break;

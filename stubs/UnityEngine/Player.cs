@@ -13,8 +13,7 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		Android,
-		IPhonePlayer
+		Android
 	}
 
 	public enum KeyCode
@@ -26,7 +25,6 @@ namespace UnityEngine
 	{
 		Began,
 		Moved,
-		Stationary,
 		Ended,
 		Canceled
 	}
