@@ -58,6 +58,8 @@ class TweenProperty
 	object _end;
 	object _start;
 	object _target;
+	PropertyInfo _property;
+	FieldInfo _field;
 
 	public TweenProperty(string name, object end, bool isRelative)
 	{
@@ -69,6 +71,8 @@ class TweenProperty
 	public void Begin(object target)
 	{
 		_target = target;
+		_property = target.GetType().GetProperty(_name);
+		_field = _property == null ? target.GetType().GetField(_name) : null;
 		_start = Get();
 		if (_isRelative && _start is float)
 			_end = (float)_start + (float)_end;
@@ -91,17 +95,15 @@ class TweenProperty
 
 	object Get()
 	{
-		PropertyInfo property = _target.GetType().GetProperty(_name);
-		return property != null ? property.GetValue(_target) : _target.GetType().GetField(_name).GetValue(_target);
+		return _property != null ? _property.GetValue(_target) : _field.GetValue(_target);
 	}
 
 	void Set(object value)
 	{
-		PropertyInfo property = _target.GetType().GetProperty(_name);
-		if (property != null)
-			property.SetValue(_target, value);
+		if (_property != null)
+			_property.SetValue(_target, value);
 		else
-			_target.GetType().GetField(_name).SetValue(_target, value);
+			_field.SetValue(_target, value);
 	}
 }
 
