@@ -145,14 +145,15 @@ public class CharacterBase : FContainer {
 	public void Reset() {
 		Go.killAllTweensWithTarget(this);
 		Go.killAllTweensWithTarget(_animatedSprite);
+		PowerupFinishedCallback(null);
 		tileX = _startTileX;
 		tileY = _startTileY;
 		state = _startState;
 		hasStarted = false;
 		x = _startPosition.x;
 		y = _startPosition.y;
-		// Kills tweens first so no pending powerup callback can change scale, colour or alpha
-		// after the reset.
+		// Tweens are killed first so no pending powerup callback can change scale, colour or alpha
+		// after the reset; an active powerup is ended with its scale, colour or alpha put back.
 		setState(state, true);
 	}
 

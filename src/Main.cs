@@ -405,9 +405,8 @@ public class Main : MonoBehaviour
 		_starsLabel.isVisible = showStats;
 		UpdateStats();
 		
-		// For GamePage both flags are false, so the store button is left as it was.
-		if(showMoreButtonAndStore || showStats)
-			ShowHideStoreButton(showMoreButtonAndStore);
+		// For GamePage both flags are false, so the store button is hidden, as PopPage does.
+		ShowHideStoreButton(showMoreButtonAndStore);
 		
 		_moreButton.isVisible = showStats;
 		_currentPage.OnEnter();

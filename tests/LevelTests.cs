@@ -20,6 +20,7 @@ public class LevelTests
 		Assert.True(run.Shows("label \"0\" "));
 		Assert.Equal(3, run.Count("sprite StatStar "));
 		Assert.True(run.Shows("button PauseButton "));
+		Assert.False(run.Shows("button StoreButton "));
 		Assert.False(run.Shows("label \"1-1\""));
 		Assert.True(run.Shows("sprite 19 "));
 		Assert.Equal(new Vector2(64f, 80f), Player(run));
@@ -145,7 +146,10 @@ public class LevelTests
 		Assert.True(run.Shows("sprite AlarmBlue "));
 		Assert.Contains("Sound: PlayerCaught", run.Output);
 		Assert.NotEqual(new Vector2(0f, 0f), new Vector2(Main.instance.CurrentPage.x, Main.instance.CurrentPage.y));
-		run.driver.Wait(1f);
+		// A powerup used while the player is caught ends with the reset.
+		run.Tap("PowerupButton");
+		run.Tap("PowerupAngry");
+		Assert.Equal(0, PlayerPrefs.GetInt("AngryPowerups"));
 		Assert.False(run.Shows("sprite AlarmBlue "));
 		Assert.Equal(2, run.Count("sprite StatStar "));
 		Assert.False(run.Shows("sprite StatStar 180.4"));
