@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 /// <summary>
@@ -432,13 +433,13 @@ public class TFTMXTiledMap : FContainer
 	                //Handle rotation of wall lights by switch
 	                if (type == "Common_27_SwitchRoundRedOn" || type == "Common_23_SwitchRoundBlueOn" || type == "Common_25_SwitchRoundGreenOn")
 	                {
-	                    string[] lightRotationedScaledPosition = gridY.ToString().Split(new char[] {'.'});
+	                    string[] lightRotationedScaledPosition = gridY.ToString(CultureInfo.InvariantCulture).Split(new char[] {'.'});
 	                    if (lightRotationedScaledPosition.Length > 1)
 	                    {
 	                        // The fraction of gridY becomes a negative offset. For gridY 3.5 the
 	                        // text after the point is "5", read back as 0.5, so offset is -0.5
 	                        // tile height and tmpX uses row (int)(3.5 - 1) = 2.
-	                        offset = (-1 * float.Parse(string.Format("0.{0}", int.Parse(lightRotationedScaledPosition[1])))) * _tileSizeHeight;
+	                        offset = (-1 * float.Parse(string.Format("0.{0}", lightRotationedScaledPosition[1]), CultureInfo.InvariantCulture)) * _tileSizeHeight;
 	                    }
 	
 	                    tmpX = ((int)(gridY - 1)) * _tileSizeWidth;
@@ -447,14 +448,14 @@ public class TFTMXTiledMap : FContainer
 	                }
 	                else if (type == "Common_01_MouseDown" || type == "Common_02_CatDown" || type == "Common_03_CatLeft" || type == "Common_04_CatRight" || type == "Common_05_CatUp")
 	                {
-	                    string[] characterRotationedScaledPosition = gridY.ToString().Split(new char[] {'.'});
+	                    string[] characterRotationedScaledPosition = gridY.ToString(CultureInfo.InvariantCulture).Split(new char[] {'.'});
 	                    if (characterRotationedScaledPosition.Length > 1)
 	                    {
 	                        var row = int.Parse(characterRotationedScaledPosition[0]);
 	                        // Characters keep the whole row as gridY and move down by the rest of
 	                        // the tile. For gridY 3.5 that is row 3 and an offset of (1 - 0.5)
 	                        // tile height.
-	                        offset = (1 - float.Parse(string.Format("0.{0}", int.Parse(characterRotationedScaledPosition[1])))) * _tileSizeHeight;
+	                        offset = (1 - float.Parse(string.Format("0.{0}", characterRotationedScaledPosition[1]), CultureInfo.InvariantCulture)) * _tileSizeHeight;
 	                        gridY = row;
 	                    }
 	
