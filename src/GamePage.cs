@@ -1598,9 +1598,10 @@ public class GamePage : Page, FSingleTouchableInterface {
                     }
                 }
 
-                // The item leaves the list at once so it cannot be collected twice. It is removed
-                // from the map only after the 0.1 second scale-up.
+                // The item leaves the list at once so it cannot be collected twice, and a powerup
+                // stops bobbing. It is removed from the map only after the 0.1 second scale-up.
                 _gameObjects.Remove(tileObject);
+                Go.killAllTweensWithTarget(tileObject);
                 Go.to(tileObject, 0.1f, new TweenConfig()
                       .floatProp("scale", 1.5f)
                       .onComplete(GameObjectPickupAnimationFinishedCallback));
@@ -2195,6 +2196,16 @@ public class GamePage : Page, FSingleTouchableInterface {
         if (_menuDialog == null && _gameRunning == true) {
             DisplayMenuDialog(MenuType.Pause, true);
         }
+    }
+
+    /// <summary>
+    /// Leaving the level stops the bobbing of the powerups still on the map.
+    /// </summary>
+    public override void HandleRemovedFromStage() {
+        foreach (TileObject tileObject in _gameObjects) {
+            Go.killAllTweensWithTarget(tileObject);
+        }
+        base.HandleRemovedFromStage();
     }
 
     private void PauseGame() {

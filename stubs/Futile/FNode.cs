@@ -52,6 +52,10 @@ public class FNode
 		y = position.y;
 	}
 
+	public virtual void HandleRemovedFromStage()
+	{
+	}
+
 	public void ListenForUpdate(Action handler)
 	{
 		_updateHandler = handler;
@@ -139,10 +143,16 @@ public class FContainer : FNode
 		node.container = this;
 	}
 
+	/// <summary>Tells a node taken off the stage that it has left it.</summary>
 	public void RemoveChild(FNode node)
 	{
+		bool wasOnStage = stage != null;
 		if (node != null && _childNodes.Remove(node))
+		{
 			node.container = null;
+			if (wasOnStage)
+				node.HandleRemovedFromStage();
+		}
 	}
 
 	public FNode GetChildAt(int index)
