@@ -1238,29 +1238,29 @@ public class GamePage : Page, FSingleTouchableInterface {
         polygonSprite.alpha = 0.59f;
         _menuDialog.AddChild(polygonSprite);
 
-        // The central black band covers 37% of the screen height, centred vertically. The buttons
-        // and labels below are placed relative to this band.
+        // The central black band covers kDialogHeight of the screen height, centred vertically. The
+        // buttons and labels below are placed relative to this band.
         Vector2[] points2 = {
             new Vector2(0f, 0f),
-            new Vector2(0f, Futile.screen.height * 0.37f),
-            new Vector2(Futile.screen.width, Futile.screen.height * 0.37f),
+            new Vector2(0f, Futile.screen.height * GameConfig.kDialogHeight),
+            new Vector2(Futile.screen.width, Futile.screen.height * GameConfig.kDialogHeight),
             new Vector2(Futile.screen.width, 0f)
         };
         WTPolygonSprite polygonSprite2 = new WTPolygonSprite(new WTPolygonData(points2));
         polygonSprite2.x = 0;
-        polygonSprite2.y = Futile.screen.halfHeight - Futile.screen.height * 0.37f / 2;
+        polygonSprite2.y = Futile.screen.halfHeight - Futile.screen.height * GameConfig.kDialogHeight / 2;
         polygonSprite2.color = Color.black;
         _menuDialog.AddChild(polygonSprite2);
 
         // Level #
         FLabel levelLabel = new FLabel(GameConfig.kFontName, string.Format("{0}-{1}", _location, _level));
         levelLabel.x = levelLabel.textRect.width / 2 + Futile.screen.width * 0.016f;
-        levelLabel.y = Futile.screen.halfHeight + Futile.screen.height * 0.37f / 2 - levelLabel.textRect.height / 2;
+        levelLabel.y = Futile.screen.halfHeight + Futile.screen.height * GameConfig.kDialogHeight / 2 - levelLabel.textRect.height / 2;
         _menuDialog.AddChild(levelLabel);
 
         _soundOnButton = new FButton("SoundOnButton");
         _soundOnButton.x = _soundOnButton.sprite.textureRect.width / 2 + Futile.screen.width * 0.016f;
-        _soundOnButton.y = _soundOnButton.sprite.textureRect.height / 2 + Futile.screen.halfHeight - Futile.screen.height * 0.37f / 2 + Futile.screen.height * 0.37f/2 * 0.04f;
+        _soundOnButton.y = _soundOnButton.sprite.textureRect.height / 2 + Futile.screen.halfHeight - Futile.screen.height * GameConfig.kDialogHeight / 2 + Futile.screen.height * GameConfig.kDialogHeight/2 * 0.04f;
         _soundOnButton.SignalRelease += HandleSoundOnButtonSignalRelease;
         _menuDialog.AddChild(_soundOnButton);
         if (_isSoundOn == false) {
@@ -1288,7 +1288,7 @@ public class GamePage : Page, FSingleTouchableInterface {
 
         _storeButton = new FButton("StoreButton");
         _storeButton.x = Futile.screen.width - _storeButton.sprite.textureRect.width / 2 - Futile.screen.width * 0.016f;
-        _storeButton.y = _storeButton.sprite.textureRect.height / 2 + Futile.screen.halfHeight - Futile.screen.height * 0.37f / 2 + Futile.screen.height * 0.37f/2 * 0.04f;
+        _storeButton.y = _storeButton.sprite.textureRect.height / 2 + Futile.screen.halfHeight - Futile.screen.height * GameConfig.kDialogHeight / 2 + Futile.screen.height * GameConfig.kDialogHeight/2 * 0.04f;
         _storeButton.SignalRelease += HandleStoreButtonClicked;
         _menuDialog.AddChild(_storeButton);
 
@@ -1296,7 +1296,7 @@ public class GamePage : Page, FSingleTouchableInterface {
         if (menuType == MenuType.Won) {
             FLabel coinCount = new FLabel(GameConfig.kFontName, _coinsCollected.ToString());
             coinCount.x = Futile.screen.width - coinCount.textRect.width / 2 - Futile.screen.width * 0.016f;
-            coinCount.y = Futile.screen.halfHeight + Futile.screen.height * 0.37f / 2 - coinCount.textRect.height / 2;
+            coinCount.y = Futile.screen.halfHeight + Futile.screen.height * GameConfig.kDialogHeight / 2 - coinCount.textRect.height / 2;
             _menuDialog.AddChild(coinCount);
 
             FSprite coinSprite = new FSprite("StatCoin");
@@ -1370,19 +1370,19 @@ public class GamePage : Page, FSingleTouchableInterface {
 
             // Stars and starts flying in
             FSprite starSprite1 = new FSprite("LargeEmptyStar");
-            Vector2 ptStar1 = new Vector2(Futile.screen.halfWidth - starSprite1.textureRect.width - Futile.screen.width * 0.02f, Futile.screen.halfHeight + Futile.screen.height * 0.37f / 2 + starSprite1.textureRect.height / 2 + Futile.screen.height * 0.016f);
+            Vector2 ptStar1 = new Vector2(Futile.screen.halfWidth - starSprite1.textureRect.width - Futile.screen.width * 0.02f, Futile.screen.halfHeight + Futile.screen.height * GameConfig.kDialogHeight / 2 + starSprite1.textureRect.height / 2 + Futile.screen.height * 0.016f);
             starSprite1.x = ptStar1.x;
             starSprite1.y = ptStar1.y;
             _menuDialog.AddChild(starSprite1);
 
             FSprite starSprite2 = new FSprite("LargeEmptyStar");
-            Vector2 ptStar2 = new Vector2(Futile.screen.halfWidth, Futile.screen.halfHeight + Futile.screen.height * 0.37f / 2 + starSprite2.textureRect.height / 2 + Futile.screen.height * 0.016f);
+            Vector2 ptStar2 = new Vector2(Futile.screen.halfWidth, Futile.screen.halfHeight + Futile.screen.height * GameConfig.kDialogHeight / 2 + starSprite2.textureRect.height / 2 + Futile.screen.height * 0.016f);
             starSprite2.x = ptStar2.x;
             starSprite2.y = ptStar2.y;
             _menuDialog.AddChild(starSprite2);
 
             FSprite starSprite3 = new FSprite("LargeEmptyStar");
-            Vector2 ptStar3 = new Vector2(Futile.screen.halfWidth + starSprite3.textureRect.width + Futile.screen.width * 0.02f, Futile.screen.halfHeight + Futile.screen.height * 0.37f / 2 + starSprite3.textureRect.height / 2 + Futile.screen.height * 0.016f);
+            Vector2 ptStar3 = new Vector2(Futile.screen.halfWidth + starSprite3.textureRect.width + Futile.screen.width * 0.02f, Futile.screen.halfHeight + Futile.screen.height * GameConfig.kDialogHeight / 2 + starSprite3.textureRect.height / 2 + Futile.screen.height * 0.016f);
             starSprite3.x = ptStar3.x;
             starSprite3.y = ptStar3.y;
             _menuDialog.AddChild(starSprite3);
@@ -1462,7 +1462,7 @@ public class GamePage : Page, FSingleTouchableInterface {
         // Title
         FLabel titleLabel = new FLabel(GameConfig.kFontName, titleName);
         titleLabel.x = Futile.screen.halfWidth;
-        titleLabel.y = Futile.screen.halfHeight + Futile.screen.height * 0.37f / 2 / 2;
+        titleLabel.y = Futile.screen.halfHeight + Futile.screen.height * GameConfig.kDialogHeight / 2 / 2;
         _menuDialog.AddChild(titleLabel);
 
         if (skipAd == false) {
