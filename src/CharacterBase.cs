@@ -65,13 +65,13 @@ public class CharacterBase : FContainer {
 			// Every animation uses frames 1 to 12, so each atlas needs twelve frames per direction
 			// plus twelve for death.
 			int[] spriteList = new int[12]{1,2,3,4,5,6,7,8,9,10,11,12};
-			float death = 1000f;
+			float frameFactor = 1000f;
 			// Index 4 is "Death"; its factor is four times the walking one, so for speed 2 walking
 			// gets 0.025 * 2 * 1000 = 50 and death gets 200.
 			if (i == 4) {
-				death = 4000f;
+				frameFactor = 4000f;
 			}
-			_animatedSprite.addAnimation(new FAnimation(states[i], spriteList, (int)(0.025f * speed *  death), true));
+			_animatedSprite.addAnimation(new FAnimation(states[i], spriteList, (int)(0.025f * speed *  frameFactor), true));
 		}
 
 		// Starts paused, so the character shows its first frame without animating or counting as

@@ -79,7 +79,7 @@ public class Dialog : FContainer {
 			// screen.
 			noButton.y = Futile.screen.height * GameConfig.kDialogHeight + noButton.sprite.height / 4;
 			AddChild(noButton);
-			noButton.SignalRelease += HandleQuitNoButtonClick;
+			noButton.SignalRelease += HandleNoButtonClick;
 
 			FLabel noButtonLabel = new FLabel(GameConfig.kFontName, cancelButtonText);
 			noButtonLabel.scale = 0.8f;
@@ -98,19 +98,19 @@ public class Dialog : FContainer {
 			}
 			yesButton.y = Futile.screen.height * GameConfig.kDialogHeight + yesButton.sprite.height / 4;
 			AddChild(yesButton);
-			yesButton.SignalRelease += HandleQuitYesButtonClick;
+			yesButton.SignalRelease += HandleYesButtonClick;
 
-			FLabel noButtonLabel = new FLabel(GameConfig.kFontName, okButtonText);
-			noButtonLabel.scale = 0.8f;
-			yesButton.AddChild(noButtonLabel);
+			FLabel yesButtonLabel = new FLabel(GameConfig.kFontName, okButtonText);
+			yesButtonLabel.scale = 0.8f;
+			yesButton.AddChild(yesButtonLabel);
 		}
 	}
 
 	/// <summary>
-	/// Handles the quit no button click.
+	/// Handles the no button click.
 	/// </summary>
 	/// <param name="button">Button.</param>
-	private void HandleQuitNoButtonClick(FButton button) {
+	private void HandleNoButtonClick(FButton button) {
 		// The callbacks may be left unset; a click then does nothing and the dialog stays open.
 		if (onNoButtonClick != null) {
 			onNoButtonClick();
@@ -118,10 +118,10 @@ public class Dialog : FContainer {
 	}
 
 	/// <summary>
-	/// Handles the quit yes button click.
+	/// Handles the yes button click.
 	/// </summary>
 	/// <param name="button">Button.</param>
-	private void HandleQuitYesButtonClick(FButton button) {
+	private void HandleYesButtonClick(FButton button) {
 		if (onYesButtonClick != null) {
 			onYesButtonClick();
 		}

@@ -1453,10 +1453,10 @@ public class GamePage : Page, FSingleTouchableInterface {
             _animatedSparkleSprite.addAnimation(new FAnimation("s", array2, kTicketAnimationDuration, true));
             _animatedSparkleSprite.play("s", true, false);
             // The rotation tween is a timer. After kTicketAnimationDelay seconds the animations
-            // pause, and the loop continues in TicketAniamtionFinishedCallback.
+            // pause, and the loop continues in TicketAnimationFinishedCallback.
             Go.to(_animatedTicketSprite, kTicketAnimationDelay, new TweenConfig()
                   .floatProp("rotation", 0f)
-                  .onComplete(TicketAniamtionFinishedCallback));
+                  .onComplete(TicketAnimationFinishedCallback));
         }
 
         // Title
@@ -2026,14 +2026,14 @@ public class GamePage : Page, FSingleTouchableInterface {
               .setDelay(0.3f)
               .floatProp("x", ptDoor2.x)
               .floatProp("y", ptDoor2.y)
-              .onComplete(finisedhWalkingThroughDoorCallback));
+              .onComplete(finishedWalkingThroughDoorCallback));
     }
 
     /// <summary>
     /// Restores the character's normal z and full size while moving it to the tile's rest point.
     /// Only the scale tween carries the completion callback.
     /// </summary>
-    private void finisedhWalkingThroughDoorCallback(AbstractTween tween) {
+    private void finishedWalkingThroughDoorCallback(AbstractTween tween) {
         CharacterBase character = (tween as Tween).target as CharacterBase;
 
         character.sortZ = CHARACTER_Z;
@@ -2350,10 +2350,10 @@ public class GamePage : Page, FSingleTouchableInterface {
         coinSprite.y = Main.instance.halfHeight - coinSprite.height;	
         _dialog.AddChild(coinSprite);
 
-        FLabel szCoin = new FLabel(GameConfig.kFontName, kFreeVungleCoins.ToString());
-        szCoin.x = Futile.screen.halfWidth - coinSprite.width / 2 - Futile.screen.width * 0.02f;
-        szCoin.y = coinSprite.y;	
-        _dialog.AddChild(szCoin);
+        FLabel coinLabel = new FLabel(GameConfig.kFontName, kFreeVungleCoins.ToString());
+        coinLabel.x = Futile.screen.halfWidth - coinSprite.width / 2 - Futile.screen.width * 0.02f;
+        coinLabel.y = coinSprite.y;	
+        _dialog.AddChild(coinLabel);
     }
 
     /// <summary>
@@ -2431,23 +2431,21 @@ public class GamePage : Page, FSingleTouchableInterface {
     /// coin lands, the ticket and sparkles are hidden.
     /// </summary>
     private void CoinAward2Callback(AbstractTween tween) {
-        Tween hash = tween as Tween;
-
         _freeCoinCount--;
         _coinsCollected++;
         _coinCountLabel.text = _coinsCollected.ToString();
-        FSprite mySprite = hash.target as FSprite;
+        FSprite coinSprite = (tween as Tween).target as FSprite;
 
         if (_freeCoinCount > 0) {
-            mySprite.x = _coinOrgPos.x;
-            mySprite.y = _coinOrgPos.y;
-            Go.to(mySprite, kCoinAwardTime, new TweenConfig()
+            coinSprite.x = _coinOrgPos.x;
+            coinSprite.y = _coinOrgPos.y;
+            Go.to(coinSprite, kCoinAwardTime, new TweenConfig()
                   .floatProp("x", _coinCountLabel.x)
                   .floatProp("y", _coinCountLabel.y)
                   .onComplete(CoinAward2Callback));
         } else {
-            mySprite.isVisible = false;
-            RemoveChild(mySprite);
+            coinSprite.isVisible = false;
+            RemoveChild(coinSprite);
             _animatedTicketSprite.isVisible = false;
             _animatedSparkleSprite.isVisible = false;
         }
@@ -2461,21 +2459,21 @@ public class GamePage : Page, FSingleTouchableInterface {
     /// The ticket rotation tween acts as a timer: it pauses the animations for
     /// kTicketAnimationDelay2 seconds, then restarts them.
     /// </summary>
-    private void TicketAniamtionFinishedCallback(AbstractTween tween) {
+    private void TicketAnimationFinishedCallback(AbstractTween tween) {
         _animatedTicketSprite.pause(false);
         _animatedSparkleSprite.pause(false);
 
         Go.to(_animatedTicketSprite, kTicketAnimationDelay2, new TweenConfig()
               .floatProp("rotation", 0)
-              .onComplete(TicketAniamtionDelayCallback));
+              .onComplete(TicketAnimationDelayCallback));
     }
 
-    private void TicketAniamtionDelayCallback(AbstractTween tween) {
+    private void TicketAnimationDelayCallback(AbstractTween tween) {
         _animatedTicketSprite.play("et", true, false);
         _animatedSparkleSprite.play("s", true, false);
 
         Go.to(_animatedTicketSprite, kTicketAnimationDelay, new TweenConfig()
               .floatProp("rotation", 0)
-              .onComplete(TicketAniamtionFinishedCallback));
+              .onComplete(TicketAnimationFinishedCallback));
     }
 }

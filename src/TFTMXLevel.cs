@@ -196,8 +196,8 @@ public class TFTMXTiledMap : FContainer
 	                        sprite.y = halfTile + ((layer.layerSizeWidth - 1) * tileSizeSquare) - (x * _tileSizeWidth);
 	
 	                        //First level lift
-	                        string[] levelTwoLift = new string[] {"20", "24", "28", "32"};
-	                        if (levelTwoLift.Contains(element.name))
+	                        string[] liftTiles = new string[] {"20", "24", "28", "32"};
+	                        if (liftTiles.Contains(element.name))
 	                        {
 	                            // Door tiles are replaced by their Door_ sprite and pushed flush
 	                            // to one tile edge: half a tile off centre, then back by half the
@@ -208,8 +208,8 @@ public class TFTMXTiledMap : FContainer
 	                        }
 	
 	                        //Second level lift
-	                        levelTwoLift = new string[] {"22", "26", "30", "34"};
-	                        if (levelTwoLift.Contains(element.name))
+	                        liftTiles = new string[] {"22", "26", "30", "34"};
+	                        if (liftTiles.Contains(element.name))
 	                        {
 	                            sprite = new FSprite(string.Format("Door_{0}", element.name));
 	                            sprite.x = halfTile + (y * _tileSizeHeight) + halfTile - (sprite.height / 2);
@@ -217,8 +217,8 @@ public class TFTMXTiledMap : FContainer
 	                        }
 	
 	                        //Left and right level lift
-	                        levelTwoLift = new string[] {"23", "27", "31", "35"};
-	                        if (levelTwoLift.Contains(element.name))
+	                        liftTiles = new string[] {"23", "27", "31", "35"};
+	                        if (liftTiles.Contains(element.name))
 	                        {
 	                            sprite = new FSprite(string.Format("Door_{0}", element.name));
 	                            sprite.x = halfTile + (y * _tileSizeHeight);
@@ -226,8 +226,8 @@ public class TFTMXTiledMap : FContainer
 	                        }
 	
 	                        //Left and right level lift
-	                        levelTwoLift = new string[] {"21", "25", "29", "33"};
-	                        if (levelTwoLift.Contains(element.name))
+	                        liftTiles = new string[] {"21", "25", "29", "33"};
+	                        if (liftTiles.Contains(element.name))
 	                        {
 	                            sprite = new FSprite(string.Format("Door_{0}", element.name));
 	                            sprite.x = halfTile + (y * _tileSizeHeight);
@@ -243,8 +243,8 @@ public class TFTMXTiledMap : FContainer
 	                        sprite.y = yPos;
 							
 	                        //First level lift
-	                        string[] levelTwoLift = new string[] {"20", "24", "28", "32"};
-	                        if (levelTwoLift.Contains(element.name))
+	                        string[] liftTiles = new string[] {"20", "24", "28", "32"};
+	                        if (liftTiles.Contains(element.name))
 	                        {
 	                            // playerCharacter is set to 1 above, so the tile's own door art is
 	                            // used. Any other value picks a fixed door name for each side.
@@ -257,8 +257,8 @@ public class TFTMXTiledMap : FContainer
 	                        }
 	
 	                        //Second level lift
-	                        levelTwoLift = new string[] {"22", "26", "30", "34"};
-	                        if (levelTwoLift.Contains(element.name))
+	                        liftTiles = new string[] {"22", "26", "30", "34"};
+	                        if (liftTiles.Contains(element.name))
 	                        {
 	                            string elementName = playerCharacter == 1 ? element.name : "38";
 	
@@ -268,8 +268,8 @@ public class TFTMXTiledMap : FContainer
 	                        }
 	
 	                        //Left and right level lift
-	                        levelTwoLift = new string[] {"23", "27", "31", "35"};
-	                        if (levelTwoLift.Contains(element.name))
+	                        liftTiles = new string[] {"23", "27", "31", "35"};
+	                        if (liftTiles.Contains(element.name))
 	                        {
 	                            string elementName = playerCharacter == 1 ? element.name : "39";
 	
@@ -280,8 +280,8 @@ public class TFTMXTiledMap : FContainer
 	                        }
 	
 	                        //Left and right level lift
-	                        levelTwoLift = new string[] {"21", "25", "29", "33"};
-	                        if (levelTwoLift.Contains(element.name))
+	                        liftTiles = new string[] {"21", "25", "29", "33"};
+	                        if (liftTiles.Contains(element.name))
 	                        {
 	                            string elementName = playerCharacter == 1 ? element.name : "37";
 	
