@@ -88,7 +88,7 @@ public class CharacterBase : FContainer {
 
 		List<Tween> tweens = Go.tweensWithTarget(this, false);
 		for (int i = 0; i < tweens.Count; i++) {
-			Tween tween = tweens[i] as Tween;
+			Tween tween = tweens[i];
 			// Tweens tagged with id 100 are the powerup tweens; they survive a change of direction
 			// so a powerup keeps running while the character turns.
 			if (tween.id != 100) {
@@ -246,7 +246,7 @@ public class CharacterBase : FContainer {
 		foreach (Tween tween in tweens) {
 			tween.pause();
 		}
-		tweens = Go.tweensWithTarget(_animatedSprite, true) as List<Tween>;
+		tweens = Go.tweensWithTarget(_animatedSprite, true);
 		foreach (Tween tween in tweens) {
 			tween.pause();
 		}

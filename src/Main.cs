@@ -143,12 +143,9 @@ public class Main : MonoBehaviour
 		instance = this;
 		SetupPlayerPrefs();
 
-		string GooglePlayappId = GameConfig.kChartboostGooglePlayAppId;
-		string GooglePlaysignature = GameConfig.kChartboostGooglePlaySignature;
-		
 		// Chartboost takes both the Google Play and App Store ids and signatures, so one build can
 		// start ads on either platform.
-		Chartboost.init(GooglePlayappId, GooglePlaysignature, GameConfig.kChartboostAppStoreAppId, GameConfig.kChartboostAppStoreSignature, true);
+		Chartboost.init(GameConfig.kChartboostGooglePlayAppId, GameConfig.kChartboostGooglePlaySignature, GameConfig.kChartboostAppStoreAppId, GameConfig.kChartboostAppStoreSignature, true);
 		
 		// Subscribe before Initialise so the ready callback is in place when billing reports back.
 		Unibiller.onBillerReady += onInitialised;
@@ -302,7 +299,7 @@ public class Main : MonoBehaviour
 	public void PopPage()
 	{
 		// The last remaining page is never popped; at least one page must stay on the stack.
-		if(_currentPage != null && _pages.Count > 1 && _currentPage != null)
+		if(_currentPage != null && _pages.Count > 1)
 		{
 			Futile.stage.RemoveChild(_currentPage);
 			_pages.Remove(_currentPage);

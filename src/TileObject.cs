@@ -6,7 +6,7 @@ public class TileObject : FContainer {
 	/// is a 1x1 rect at the position.
 	/// </summary>
 	public Rect GetBoundRect() {
-		FSprite sprite = GetChildAt(0) as FSprite;;
+		FSprite sprite = GetChildAt(0) as FSprite;
 		if (sprite != null) {
 			return new Rect(x - sprite.textureRect.width / 2f, y - sprite.textureRect.height / 2f,
 				sprite.textureRect.width, sprite.textureRect.height);
